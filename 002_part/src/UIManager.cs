@@ -147,7 +147,7 @@ public class UIManager : MonoBehaviour
                 StartCoroutine("FalseBooleanValue");
             }
 
-            if (levelPanel.alpha == 1)
+            if (levelPanel.gameObject.activeSelf && levelPanel.alpha == 1)
             {
                 OnBack();
             }

@@ -1,0 +1,4 @@
+// The type of UIManager's ds field, which nothing reads.
+public class DataStore
+{
+}
