@@ -139,7 +139,7 @@ public class JobTests
         Assert.Equal(1, UI.levelCompletePanel.alpha);
         Assert.Equal("1700", LevelComplete.instance.score.text);
         Assert.Equal(3, LitStars());
-        Assert.Contains("sound: StarSound", output.ToString());
+        Assert.Equal(3, output.ToString().Split("sound: StarSound").Length - 1);
         Assert.Equal(3, PlayerPrefs.GetInt("Level1"));
         Assert.Equal(2, PlayerPrefs.GetInt("LevelCompleted"));
         Assert.True(UI.NextlevelButton.activeSelf);
@@ -249,6 +249,8 @@ public class JobTests
         Type("wait 1.1", "key Escape");
         Assert.False(Shown(UI.pausePanel));
         Assert.Equal(1, Time.timeScale);
+        Type("key Escape", "wait 1.1", "click OnContinue", "key Escape");
+        Assert.True(Shown(UI.pausePanel));
         Assert.False(Engine.quit);
         Program.Boot();
         Type("click loadlevel1", "key Escape");

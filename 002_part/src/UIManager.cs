@@ -144,6 +144,7 @@ public class UIManager : MonoBehaviour
                 print("OnPause Escape");
                 // flag turns true only after at least one frame, so the Escape that paused cannot
                 // also pass the continue check below on the same press.
+                flag = false;
                 StartCoroutine("FalseBooleanValue");
             }
 
@@ -574,22 +575,22 @@ public class UIManager : MonoBehaviour
             }
 
             // Thresholds are strict: with minScore 1000, a score of 1001 gives 1 star, 1201 gives
-            // 2 and 1601 gives 3.
-            if (counter > minScore[currentLevel - 1])
+            // 2 and 1601 gives 3. Each star lights, with its sound, once.
+            if (counter > minScore[currentLevel - 1] && stars < 1)
             {
                 LevelComplete.instance.stars[0].transform.GetChild(0).gameObject.SetActive(true);
                 LevelComplete.instance.stars[0].transform.GetChild(0).GetComponent<TweenScale>().Play();
                 SoundManger.instance.StarSound();
                 stars = 1;
             }
-            if (counter > minScore[currentLevel - 1] + 200)
+            if (counter > minScore[currentLevel - 1] + 200 && stars < 2)
             {
                 LevelComplete.instance.stars[1].transform.GetChild(0).gameObject.SetActive(true);
                 LevelComplete.instance.stars[1].transform.GetChild(0).GetComponent<TweenScale>().Play();
                 SoundManger.instance.StarSound();
                 stars = 2;
             }
-            if (counter > minScore[currentLevel - 1] + 600)
+            if (counter > minScore[currentLevel - 1] + 600 && stars < 3)
             {
                 LevelComplete.instance.stars[2].transform.GetChild(0).gameObject.SetActive(true);
                 LevelComplete.instance.stars[2].transform.GetChild(0).GetComponent<TweenScale>().Play();
