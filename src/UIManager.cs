@@ -71,7 +71,7 @@ public class UIManager : MonoBehaviour
     public static int currentLevel;
     DataStore ds;
     string data;
-    bool flag;
+    bool canContinueOnEscape;
 
     public static bool isLeftOrRight;
     public int bikeCounter;
@@ -142,20 +142,20 @@ public class UIManager : MonoBehaviour
             {
                 OnPause();
                 print("OnPause Escape");
-                // flag turns true only after at least one frame, so the Escape that paused cannot
-                // also pass the continue check below on the same press.
-                flag = false;
-                StartCoroutine("FalseBooleanValue");
+                // canContinueOnEscape turns true only after at least one frame, so the Escape that paused
+                // cannot also pass the continue check below on the same press.
+                canContinueOnEscape = false;
+                StartCoroutine("AllowContinueOnEscape");
             }
 
             if (levelPanel.gameObject.activeSelf && levelPanel.alpha == 1)
             {
                 OnBack();
             }
-            if (pausePanel.gameObject.activeSelf && flag)
+            if (pausePanel.gameObject.activeSelf && canContinueOnEscape)
             {
                 OnContinue();
-                flag = false;
+                canContinueOnEscape = false;
             }
             if (setting.gameObject.activeSelf)
             {
@@ -220,11 +220,11 @@ public class UIManager : MonoBehaviour
         AdsManager.Instance.ShowHeyzapp();
     }
 
-    IEnumerator FalseBooleanValue()
+    IEnumerator AllowContinueOnEscape()
     {
         // Any wait at all defers past the current frame.
         yield return new WaitForSeconds(0.000001f);
-        flag = true;
+        canContinueOnEscape = true;
     }
 
     // Called when you click level from level selection panel
