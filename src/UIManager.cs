@@ -236,8 +236,7 @@ public class UIManager : MonoBehaviour
             currentLevelName = UIButton.current.name; //Get current level name to be loaded
             // Level button names are "Level" plus a number, and the first 5 characters are
             // skipped, so "Level12" gives 12. int.Parse throws on any other suffix.
-            currentLevel = int.Parse(
-                (currentLevelName.Substring(5))); //Get current level number from current level name
+            currentLevel = int.Parse(currentLevelName.Substring(5)); //Get current level number from current level name
             loadingpanel.gameObject.SetActive(true);
 
 
@@ -254,7 +253,7 @@ public class UIManager : MonoBehaviour
     IEnumerator LoadLevel()
     {
         levelDisplay.text = "Level " + currentLevel;
-        AsyncOperation async = Application.LoadLevelAsync(currentLevelName); //Load the required level
+        Application.LoadLevelAsync(currentLevelName); //Load the required level
         // The bar fills at a random rate independent of the async load. The loop ends only when
         // the value reaches exactly 1, so it depends on the slider clamping at 1. Callers that
         // replay the bar reset it to 0 first.
@@ -318,7 +317,7 @@ public class UIManager : MonoBehaviour
         levelCompletePanel.alpha = 0;
         // The number is re-derived from the name, so "Level4" becomes currentLevel 5 and name
         // "Level5".
-        currentLevel = int.Parse((currentLevelName.Substring(5)));
+        currentLevel = int.Parse(currentLevelName.Substring(5));
         currentLevel++;
         currentLevelName = "Level" + currentLevel;
 
