@@ -7,14 +7,14 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the program as example/Program.cs does and types its commands; first one test a job of
-/// shared/JOBS.md, then the rules that the jobs rest on.
+/// Starts the program as example/Program.cs does and types its commands; first one test for each thing
+/// the menus and panels do, then the rules that those rest on.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         PlayerPrefs.DeleteAll();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
